@@ -96,19 +96,20 @@ namespace RemoteAppService
             List<string> rejected = new List<string>();
             lock (store)
             {
-                if (!store.ContainsKey(ProviderName))
+                List<string> records;
+                if (!store.TryGetValue(ProviderName, out records))
                 {
-                    store[ProviderName] = new List<string>();
+                    records = store[ProviderName] = new List<string>();
                 }
                 foreach (string record in Encoding.UTF8.GetString((byte[])Delta).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    if (store[ProviderName].Contains(record))
+                    if (records.Contains(record))
                     {
                         rejected.Add(record);
                     }
                     else
                     {
-                        store[ProviderName].Add(record);
+                        records.Add(record);
                     }
                 }
             }
@@ -122,11 +123,7 @@ namespace RemoteAppService
             Call("AS_GetRecords", ProviderName, Count, Options, CommandText, Params, OwnerData);
             lock (store)
             {
-                List<string> records = Provider(ProviderName).Where(r => r.Contains(CommandText)).ToList();
-                if (Count >= 0)
-                {
-                    records = records.Take(Count).ToList();
-                }
+                List<string> records = Provider(ProviderName).Where(r => r.Contains(CommandText)).Take(Count < 0 ? int.MaxValue : Count).ToList();
                 RecsOut = records.Count;
                 return Packet(records);
             }
