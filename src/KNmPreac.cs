@@ -29,10 +29,10 @@ namespace KNmPreacBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // A result of 1 from the login is reported to the caller as a COMException with the
-            // service's error text. A 0 from a connection or timeout failure inside ProgramLogin
-            // does not stop the reconnect here.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // A result of 1 from the login, or the output 0 that ProgramLogin gives after a
+            // connection or timeout failure, is reported to the caller as a COMException with the
+            // error text, so the call is not repeated on a session that has not logged in.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
                 throw new COMException(g_Txterror);
             }
@@ -40,13 +40,17 @@ namespace KNmPreacBD
         #region IAppServer Members ##########################################################################################################
         /// <summary>
         /// The two values are kept so that InicializaServer can reopen the same endpoint after the
-        /// channel is lost. The previous channel is replaced, not closed.
+        /// channel is lost. The previous channel, if any, is aborted once the new one is open.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
             KactusDiscovery.ServiceWrapper<ServiceReference.IRemoteAppService> sw = new KactusDiscovery.ServiceWrapper<ServiceReference.IRemoteAppService>(valueA, valueB);
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = (ServiceReference.IRemoteAppService)sw.Channel;
         }
         #endregion #################################################################################################################################
