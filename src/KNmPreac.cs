@@ -14,8 +14,8 @@ namespace KNmPreacBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public KNmPreac()
         {
@@ -28,7 +28,7 @@ namespace KNmPreacBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A result of 1 from the login, or the output 0 that ProgramLogin gives after a
             // connection or timeout failure, is reported to the caller as a COMException with the
             // error text, so the call is not repeated on a session that has not logged in.
@@ -39,13 +39,14 @@ namespace KNmPreacBD
         }
         #region IAppServer Members ##########################################################################################################
         /// <summary>
-        /// The two values are kept so that InicializaServer can reopen the same endpoint after the
-        /// channel is lost. The previous channel, if any, is aborted once the new one is open.
+        /// The host (valueA) and port (valueB) are kept so that InicializaServer can reopen the same
+        /// endpoint after the channel is lost. The previous channel, if any, is aborted once the new
+        /// one is open.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             KactusDiscovery.ServiceWrapper<ServiceReference.IRemoteAppService> sw = new KactusDiscovery.ServiceWrapper<ServiceReference.IRemoteAppService>(valueA, valueB);
             if (com != null)
             {

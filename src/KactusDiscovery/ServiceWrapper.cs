@@ -3,17 +3,17 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a channel of contract T to the application server on host valueA and port valueB.
+    /// Opens a channel of contract T to the application server on the given host and port.
     /// NetTcpBinding gives the session that the contract requires.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/KNmPreacWCF"));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/KNmPreacWCF"));
             Channel = factory.CreateChannel();
         }
     }
