@@ -52,7 +52,7 @@ namespace KNmPreacBD
             {
                 ((IClientChannel)com).Abort();
             }
-            com = (ServiceReference.IRemoteAppService)sw.Channel;
+            com = sw.Channel;
         }
         #endregion #################################################################################################################################
 
@@ -130,7 +130,7 @@ namespace KNmPreacBD
             // Any value that is not an array, including the empty string that DBNull was turned
             // into, is wrapped in a one-element array.
             object[] t;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 t = (object[])Params;
             }
@@ -472,8 +472,7 @@ namespace KNmPreacBD
             try
             {
                 object[] arrInput = (object[])pDataIN;
-                int ret = com.GenerarRMT(arrInput);
-                return ret;
+                return com.GenerarRMT(arrInput);
             }
             catch (FaultException e)
             {
