@@ -129,21 +129,21 @@ namespace KNmPreacBD
             }
             // Any value that is not an array, including the empty string that DBNull was turned
             // into, is wrapped in a one-element array.
-            object[] t;
+            object[] arrParams;
             if (Params is object[])
             {
-                t = (object[])Params;
+                arrParams = (object[])Params;
             }
             else
             {
-                t = new object[1];
-                t[0] = Params;
+                arrParams = new object[1];
+                arrParams[0] = Params;
             }
             try
             {
-                object RetApp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref t, ref OwnerData);
+                object RetApp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 // The caller's Params is always reset to the empty string. Whatever the service
-                // returns through t is never passed back.
+                // returns through arrParams is never passed back.
                 Params = "";
                 return RetApp;
             }
@@ -154,14 +154,14 @@ namespace KNmPreacBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object RetApp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref t, ref OwnerData);
+                object RetApp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return RetApp;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object RetApp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref t, ref OwnerData);
+                object RetApp = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return RetApp;
             }
@@ -177,19 +177,19 @@ namespace KNmPreacBD
         /// </summary>
         public object AS_DataRequest(String ProviderName, object Data)
         {
-            object[] t;
+            object[] arrData;
             if (!(Data is DBNull))
             {
-                t = (object[])Data;
+                arrData = (object[])Data;
             }
             else
             {
-                t = new object[1];
-                t[0] = "";
+                arrData = new object[1];
+                arrData[0] = "";
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, t);
+                return com.AS_DataRequest(ProviderName, arrData);
             }
             catch (FaultException e)
             {
@@ -198,7 +198,7 @@ namespace KNmPreacBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, t);
+                return com.AS_DataRequest(ProviderName, arrData);
             }
             catch (TimeoutException e)
             {
